@@ -1,0 +1,203 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Threading;
+using System.Windows.Media.Effects;
+using System.Windows.Media.Animation;
+using System.Windows.Media;
+using System.Windows.Automation.Peers;
+using System.Windows.Automation.Provider;
+using System.Windows.Automation;
+using System.Windows.Shell;
+using VELDATIX.InputControls.Common;
+using Color = System.Windows.Media.Color;
+using System.Windows.Interop;
+using MouseButtonEventArgs = System.Windows.Input.MouseButtonEventArgs;
+using MouseEventArgs = System.Windows.Input.MouseEventArgs;
+using System.Runtime.CompilerServices;
+
+namespace VELDATIX.InputControls
+{
+  /// <summary>
+  /// Base control that holds the modifier lock states and button brushes, and raises KeyPressed for
+  /// each on-screen key.
+  /// </summary>
+  public class VELDATIXKeyboard : ContentControl
+  {
+    /// <summary>
+    /// None of these four lock flags has a change callback, so setting them updates no other state.
+    /// </summary>
+    public static readonly DependencyProperty IsCapsLockProperty = DependencyProperty.Register("IsCapsLock", typeof(bool), typeof(VELDATIXKeyboard));
+    public static readonly DependencyProperty IsShiftLockProperty = DependencyProperty.Register("IsShiftLock", typeof(bool), typeof(VELDATIXKeyboard));
+    public static readonly DependencyProperty IsControlLockProperty = DependencyProperty.Register("IsControlLock", typeof(bool), typeof(VELDATIXKeyboard));
+    public static readonly DependencyProperty IsAltLockProperty = DependencyProperty.Register("IsAltLock", typeof(bool), typeof(VELDATIXKeyboard));
+    public static readonly DependencyProperty ButtonBackgroundProperty = DependencyProperty.Register("ButtonBackground", typeof(System.Windows.Media.Brush), typeof(VELDATIXKeyboard), new PropertyMetadata(SystemColors.ControlBrush));
+    public static readonly DependencyProperty ButtonPressedBackgroundProperty = DependencyProperty.Register("ButtonPressedBackground", typeof(System.Windows.Media.Brush), typeof(VELDATIXKeyboard), new PropertyMetadata(SystemColors.ControlDarkBrush));
+    public static readonly DependencyProperty ButtonDisabledBackgroundProperty = DependencyProperty.Register("ButtonDisabledBackground", typeof(System.Windows.Media.Brush), typeof(VELDATIXKeyboard), new PropertyMetadata(SystemColors.ControlLightBrush));
+    /// <summary>
+    /// Switching this on or off changes the style of the window hosting the keyboard, through
+    /// WinApi.
+    /// </summary>
+    public static readonly DependencyProperty IsStandAloneProperty = DependencyProperty.Register("IsStandAlone", typeof(bool), typeof(VELDATIXKeyboard), new PropertyMetadata(false, new PropertyChangedCallback(OnIsStandAloneChanged)));
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static void OnIsStandAloneChanged(DependencyObject e, DependencyPropertyChangedEventArgs args)
+    {
+      // Before the control sits in a window there is nothing to change, so the new value only
+      // takes effect later through OnApplyTemplate.
+      System.Windows.Window window = System.Windows.Window.GetWindow(e as VELDATIXKeyboard);
+      if (window == null)
+        return;
+
+      if ((bool)args.NewValue == true)
+      {
+        // Used when the keyboard runs as its own window next to the program that receives the
+        // keys.
+        WinApi.SetWindowLong(new WindowInteropHelper(window).Handle);
+      }
+      else
+      { // default windows long value
+        WinApi.DefaultWindowLong(new WindowInteropHelper(window).Handle);
+      }
+    }
+
+    public bool IsCapsLock
+    {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      get
+      {
+        return (bool)GetValue(IsCapsLockProperty);
+      }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      set
+      {
+        SetValue(IsCapsLockProperty, value);
+      }
+    }
+
+    public bool IsShiftLock
+    {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      get
+      {
+        return (bool)GetValue(IsShiftLockProperty);
+      }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      set
+      {
+        SetValue(IsShiftLockProperty, value);
+      }
+    }
+
+    public bool IsControlLock
+    {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      get
+      {
+        return (bool)GetValue(IsControlLockProperty);
+      }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      set
+      {
+        SetValue(IsControlLockProperty, value);
+      }
+    }
+
+    public bool IsAltLock
+    {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      get
+      {
+        return (bool)GetValue(IsAltLockProperty);
+      }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      set
+      {
+        SetValue(IsAltLockProperty, value);
+      }
+    }
+
+    public System.Windows.Media.Brush ButtonBackground
+    {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      get
+      {
+        return (System.Windows.Media.Brush)GetValue(ButtonBackgroundProperty);
+      }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      set
+      {
+        SetValue(ButtonBackgroundProperty, value);
+      }
+    }
+
+    public System.Windows.Media.Brush ButtonPressedBackground
+    {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      get
+      {
+        return (System.Windows.Media.Brush)GetValue(ButtonPressedBackgroundProperty);
+      }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      set
+      {
+        SetValue(ButtonPressedBackgroundProperty, value);
+      }
+    }
+
+    public System.Windows.Media.Brush ButtonDisabledBackground
+    {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      get
+      {
+        return (System.Windows.Media.Brush)GetValue(ButtonDisabledBackgroundProperty);
+      }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      set
+      {
+        SetValue(ButtonDisabledBackgroundProperty, value);
+      }
+    }
+
+    public bool IsStandAlone
+    {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      get
+      {
+        return (bool)GetValue(IsStandAloneProperty);
+      }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      set
+      {
+        SetValue(IsStandAloneProperty, value);
+      }
+    }
+
+    public VELDATIXKeyboard()
+    {
+    }
+
+    // Declare a routed event named KeyPressed.
+    public static RoutedEvent KeyPressedEvent = 
+        EventManager.RegisterRoutedEvent("KeyPressed",
+        RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(VELDATIXKeyboard));
+
+    public event RoutedEventHandler KeyPressed
+    {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      add { this.AddHandler(KeyPressedEvent, value); }
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      remove { this.RemoveHandler(KeyPressedEvent, value); }
+    }
+
+    /// <summary>
+    /// Raised even when no keystroke was sent, in which case the event data is null.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    internal void RaiseKeyPressed(Key key)
+    {
+      // The key goes in the event source slot, so handlers read it from OriginalSource and Source.
+      RaiseEvent(new RoutedEventArgs(KeyPressedEvent, key));
+    }
+  }
+}
