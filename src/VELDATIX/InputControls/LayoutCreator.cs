@@ -11,6 +11,7 @@ namespace VELDATIX.InputControls
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
+    using System.Windows.Documents;
     using System.Windows.Input;
     using System.Windows.Media;
     using VELDATIX.InputControls.Common;
@@ -48,6 +49,11 @@ namespace VELDATIX.InputControls
         /// Предыдущий ContetnPresenter.
         /// </summary>
         private ContentPresenter _prevContentPresenter;
+
+        /// <summary>
+        /// The adorner that resizes the selected key.
+        /// </summary>
+        private ResizingAdorner _resizingAdorner;
 
         /// <summary>
         /// Расстояние ресайза.
@@ -490,6 +496,8 @@ namespace VELDATIX.InputControls
                     if (_prevContentPresenter != null)
                     {
                         _prevContentPresenter.SetValue(Panel.ZIndexProperty, 0);
+                        if (_resizingAdorner != null)
+                            AdornerLayer.GetAdornerLayer(_resizingAdorner.AdornedElement)?.Remove(_resizingAdorner);
                     }
 
                     (dependencyObject as ContentPresenter).SetValue(Panel.ZIndexProperty, KbLayout.Keys.Count - 1);
@@ -500,6 +508,8 @@ namespace VELDATIX.InputControls
                     if (key != null)
                     {
                         key.IsSelected = true;
+                        _resizingAdorner = new ResizingAdorner(dependencyObject as ContentPresenter);
+                        AdornerLayer.GetAdornerLayer(dependencyObject as Visual).Add(_resizingAdorner);
                         return key;
                     }
                 }
