@@ -108,9 +108,9 @@ namespace VELDATIX.InputControls
         {
             if (key == null) return;
 
-            // Shift is held for keys that only have a shifted code, such as a symbol with KeyCode
-            // 0.
-            KeySender.Instance.Shift = (key.ShiftKeyCode != 0 && key.KeyCode==0);
+            // Shift is held while Shift is locked, and for keys that only have a shifted code, such
+            // as a symbol with KeyCode 0.
+            KeySender.Instance.Shift = IsShiftLock || (key.ShiftKeyCode != 0 && key.KeyCode==0);
 
             if ((key.IsSpecial) && (key.KeyCode == Key.LANG.KeyCode))
             {
