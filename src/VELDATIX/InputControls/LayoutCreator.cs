@@ -726,14 +726,13 @@ namespace VELDATIX.InputControls
         {
             if (KbLayout != null)
             {
-                foreach (var key in KbLayout.Keys)
+                for (int i = 0; i < KbLayout.Keys.Count; i++)
                 {
-                    if (key.IsSelected)
+                    if (KbLayout.Keys[i].IsSelected)
                     {
-                        // Changing the collection inside foreach invalidates the enumerator, so
-                        // the loop must stop right after the removal. Only the first selected key
-                        // is removed.
-                        KbLayout.Keys.Remove(key);
+                        // Removed by its index, since Remove would take the first key with equal
+                        // codes, such as another blank key. Only the first selected key is removed.
+                        KbLayout.Keys.RemoveAt(i);
                         break;
                     }
                 }
