@@ -4,7 +4,6 @@ using System;
 
 namespace Microsoft.Windows.Design
 {
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public sealed class ToolboxBrowsableAttribute : Attribute
     {
         public ToolboxBrowsableAttribute(bool browsable)

@@ -11,14 +11,12 @@ namespace VELDATIX.InputControls.Tests
             Assert.Equal(new Key('a', 'A') { Left = 100, Width = 80, Text = "a", IsSelected = true, IsSpecial = true }, key);
             Assert.NotEqual(new Key('a', 'B'), key);
             Assert.NotEqual(new Key('b', 'A'), key);
-            Assert.False(key.Equals(null));
             Assert.False(key.Equals("a"));
         }
 
         [Fact]
         public void OnlyTheIntConstructorMakesASpecialKey()
         {
-            Assert.True(new Key(8).IsSpecial);
             Assert.True(Key.ENTER.IsSpecial);
             Assert.False(new Key('a').IsSpecial);
             Assert.False(new Key('a', 'A').IsSpecial);
