@@ -61,13 +61,13 @@ namespace VELDATIX.InputControls.Common {
 
         #region Hooks
 
-        [DllImport("user32.dll", EntryPoint = "SetWindowsHookEx", SetLastError = true)]
+        [DllImport("user32.dll")]
         internal static extern IntPtr SetWindowsHookEx(HookType hookType, HookProc lpfn, IntPtr hMod, uint dwThreadId);
 
-        [DllImport("user32.dll", EntryPoint = "CallNextHookEx")]
+        [DllImport("user32.dll")]
         static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
 
-        [DllImport("user32.dll", EntryPoint = "UnhookWindowsHookEx")]
+        [DllImport("user32.dll")]
         static extern bool UnhookWindowsHookEx(IntPtr hhk);
 
         internal static int CallNextHookEx(int hhk, int nCode, IntPtr wParam, IntPtr lParam) {
