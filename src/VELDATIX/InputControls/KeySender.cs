@@ -164,8 +164,9 @@ namespace VELDATIX.InputControls
       if (hookHandle == 0)
       {
         var instance = Marshal.GetHINSTANCE(Assembly.GetExecutingAssembly().GetModules()[0]);
-        // Thread id 0 makes this a global mouse hook.
-        hookHandle = ((IntPtr)WinApi.SetWindowsHookEx(HookType.WH_MOUSE, m_ProcCallBack, instance, 0)).ToInt32();
+        // The hook watches this thread's mouse messages only: a global WH_MOUSE hook cannot call a
+        // managed callback.
+        hookHandle = ((IntPtr)WinApi.SetWindowsHookEx(HookType.WH_MOUSE, m_ProcCallBack, instance, WinApi.GetCurrentThreadId())).ToInt32();
       }
     }
 

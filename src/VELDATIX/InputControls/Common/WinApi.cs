@@ -78,6 +78,9 @@ namespace VELDATIX.InputControls.Common {
             return UnhookWindowsHookEx((IntPtr)hhk);
         }
 
+        [DllImport("kernel32.dll")]
+        internal static extern uint GetCurrentThreadId();
+
         #endregion
 
         #region Input language
