@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 namespace VELDATIX.InputControls.Tests
@@ -12,6 +13,7 @@ namespace VELDATIX.InputControls.Tests
             Assert.NotEqual(new Key('a', 'B'), key);
             Assert.NotEqual(new Key('b', 'A'), key);
             Assert.False(key.Equals("a"));
+            Assert.Single(new HashSet<Key> { key, new Key('a', 'A') });
         }
 
         [Fact]

@@ -550,7 +550,7 @@ namespace VELDATIX.InputControls {
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode();
+            return this.KeyCode ^ (this.ShiftKeyCode << 16);
         }
 
         #endregion
