@@ -148,9 +148,9 @@ namespace VELDATIX.InputControls
         public override Dictionary<string, Int64> LoadLayouts()
         {
             {
-                // The table is rebuilt on every call, but LayoutLookup is not cleared, so entries
-                // from earlier calls stay.
+                // Both tables are rebuilt on every call.
                 LayoutsById = new Dictionary<Int64, Layout>();
+                LayoutLookup = new Dictionary<string, Int64>();
 
                 String applicationLocation = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
                 String layoutPath = String.Format(@"{0}\{1}", applicationLocation, LayoutResourceRoot);
