@@ -91,10 +91,12 @@ namespace VELDATIX.InputControls
                if (key == k)
                {
                    object o= tt.GetValue(t);
+                   tt.Close();
                    return o.ToString().ToUpper();
                }
            }
 
+           tt.Close();
            return k.ToString();
        }
 
@@ -293,15 +295,20 @@ namespace VELDATIX.InputControls
 
                     Microsoft.Win32.RegistryKey flag = tt.OpenSubKey(t);
                     Object name = (flag.GetValue("Layout Text"));
+                    flag.Close();
                     // Returns the first match with a "Layout Text" value, or the id itself if none
                     // has one.
                     if (name != null)
+                    {
+                        tt.Close();
                         return name;
+                    }
 
                 }
 
             }
 
+            tt.Close();
             return value;
         }
 
