@@ -707,6 +707,8 @@ namespace VELDATIX.InputControls
                     case "Right":
                         KbLayout.Keys.Add(Key.KEYRIGHT);
                         break;
+                    default:
+                        return;
                 }
             }
 
