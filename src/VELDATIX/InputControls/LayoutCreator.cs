@@ -593,10 +593,15 @@ namespace VELDATIX.InputControls
             OpenFileDialog openFileDialog = new OpenFileDialog { Filter = "Keyboard Layout|*.kblyt" };
             if (openFileDialog.ShowDialog().Value)
             {
+                KeyboardLayout layout = (KeyboardLayout)Serializer.Instance.Load(openFileDialog.FileName, typeof(KeyboardLayout));
+                // A file that cannot be read leaves the open layout and file name as they were;
+                // Load has already shown the error.
+                if (layout == null)
+                    return;
                 _fileName = openFileDialog.FileName;
                 // Loading replaces the whole layout object, so the PropertyChanged handler must be
                 // attached again to the new instance.
-                KbLayout = (KeyboardLayout)Serializer.Instance.Load(openFileDialog.FileName, typeof(KeyboardLayout));
+                KbLayout = layout;
                 KbLayout.PropertyChanged += KbLayoutPropertyChanged;
                 // The handler is attached only after the load, so the loaded id raises no change.
                 // The system language is therefore switched here explicitly.
