@@ -5,7 +5,6 @@ using System;
 using System.Runtime.InteropServices;
 using VELDATIX.InputControls.Common;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace VELDATIX.InputControls
 {
@@ -34,7 +33,6 @@ namespace VELDATIX.InputControls
 
     public static KeySender Instance
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return _Instance;
@@ -43,12 +41,10 @@ namespace VELDATIX.InputControls
 
     public bool Control
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return _Control;
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         _Control = value;
@@ -57,12 +53,10 @@ namespace VELDATIX.InputControls
 
     public bool Alt
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return _Alt;
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         _Alt = value;
@@ -71,12 +65,10 @@ namespace VELDATIX.InputControls
 
     public bool Shift
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return _Shift;
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         _Shift = value;
@@ -84,19 +76,16 @@ namespace VELDATIX.InputControls
     }
 
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     static KeySender()
     {
       _Instance = new KeySender();
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private KeySender()
     {
       m_ProcCallBack = HookCallback;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void SendKey(Key key)
     {
       _Key = key;
@@ -105,7 +94,6 @@ namespace VELDATIX.InputControls
       InstallHook();
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private int HookCallback(int code, IntPtr wParam, IntPtr lParam)
     {
       // Negative codes must be passed on untouched, as the hook procedure contract requires.
@@ -155,7 +143,6 @@ namespace VELDATIX.InputControls
       return WinApi.CallNextHookEx(hookHandle, code, wParam, lParam);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void InstallHook()
     {      //http://msdn.microsoft.com/en-us/library/ms644990(VS.85).aspx
 
@@ -170,7 +157,6 @@ namespace VELDATIX.InputControls
       }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void RemoveHook()
     {
       if (hookHandle != 0)

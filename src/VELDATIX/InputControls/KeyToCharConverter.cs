@@ -1,7 +1,6 @@
 using System.Windows.Data;
 using System;
 using System.Globalization;
-using System.Runtime.CompilerServices;
 
 namespace VELDATIX.InputControls
 {
@@ -11,7 +10,6 @@ namespace VELDATIX.InputControls
   /// </summary>
   public class KeyToCharConverter : IValueConverter
   {
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
     {
       if (value == null) return '\0';
@@ -20,7 +18,6 @@ namespace VELDATIX.InputControls
       return ((char)((int)value));
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public object ConvertBack(object value, System.Type targetType, object parameter, CultureInfo culture)
     {
       if (value == null) return 0;

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using VELDATIX.InputControls.Common;
 using System.ComponentModel;
 using System.Windows.Interop;
-using System.Runtime.CompilerServices;
 
 namespace VELDATIX.InputControls
 {
@@ -25,7 +24,6 @@ namespace VELDATIX.InputControls
     public static readonly DependencyProperty EnterKeyVisibleProperty = DependencyProperty.Register("EnterKeyVisible", typeof(bool), typeof(NumPad), new PropertyMetadata(true));
     public static readonly DependencyProperty BackKeyVisibleProperty = DependencyProperty.Register("BackKeyVisible", typeof(bool), typeof(NumPad), new PropertyMetadata(true));
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     static NumPad()
     {
       DefaultStyleKeyProperty.OverrideMetadata(typeof(NumPad), new FrameworkPropertyMetadata(typeof(NumPad)));
@@ -35,7 +33,6 @@ namespace VELDATIX.InputControls
       CommandManager.RegisterClassCommandBinding(typeof(NumPad), new CommandBinding(ClickCommand, OnClickCommand));
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public NumPad()
     {
       // The designer skips the license check and Num Lock lookup, so NumLock keeps its default of
@@ -53,12 +50,10 @@ namespace VELDATIX.InputControls
 
     public bool NumLock
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(NumLockProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(NumLockProperty, value);
@@ -67,12 +62,10 @@ namespace VELDATIX.InputControls
 
     public bool NumLockVisible
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(NumLockVisibleProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(NumLockVisibleProperty, value);
@@ -81,12 +74,10 @@ namespace VELDATIX.InputControls
 
     public bool DivKeyVisible
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(DivKeyVisibleProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(DivKeyVisibleProperty, value);
@@ -95,12 +86,10 @@ namespace VELDATIX.InputControls
 
     public bool MultiplyKeyVisible
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(MultiplyKeyVisibleProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(MultiplyKeyVisibleProperty, value);
@@ -109,12 +98,10 @@ namespace VELDATIX.InputControls
 
     public bool MinusKeyVisible
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(MinusKeyVisibleProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(MinusKeyVisibleProperty, value);
@@ -123,12 +110,10 @@ namespace VELDATIX.InputControls
 
     public bool PlusKeyVisible
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(PlusKeyVisibleProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(PlusKeyVisibleProperty, value);
@@ -137,12 +122,10 @@ namespace VELDATIX.InputControls
 
     public bool EnterKeyVisible
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(EnterKeyVisibleProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(EnterKeyVisibleProperty, value);
@@ -151,19 +134,16 @@ namespace VELDATIX.InputControls
 
     public bool BackKeyVisible
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(BackKeyVisibleProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(BackKeyVisibleProperty, value);
       }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public override void OnApplyTemplate()
     {
       base.OnApplyTemplate();
@@ -176,7 +156,6 @@ namespace VELDATIX.InputControls
       }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private static void OnClickCommand(object sender, ExecutedRoutedEventArgs args)
     {
       // The sender is the NumPad the class binding fired on.

@@ -14,7 +14,6 @@ using Color = System.Windows.Media.Color;
 using System.Windows.Interop;
 using MouseButtonEventArgs = System.Windows.Input.MouseButtonEventArgs;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
-using System.Runtime.CompilerServices;
 
 namespace VELDATIX.InputControls
 {
@@ -40,7 +39,6 @@ namespace VELDATIX.InputControls
     /// </summary>
     public static readonly DependencyProperty IsStandAloneProperty = DependencyProperty.Register("IsStandAlone", typeof(bool), typeof(VELDATIXKeyboard), new PropertyMetadata(false, new PropertyChangedCallback(OnIsStandAloneChanged)));
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private static void OnIsStandAloneChanged(DependencyObject e, DependencyPropertyChangedEventArgs args)
     {
       // Before the control sits in a window there is nothing to change, so the new value only
@@ -63,12 +61,10 @@ namespace VELDATIX.InputControls
 
     public bool IsCapsLock
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(IsCapsLockProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(IsCapsLockProperty, value);
@@ -77,12 +73,10 @@ namespace VELDATIX.InputControls
 
     public bool IsShiftLock
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(IsShiftLockProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(IsShiftLockProperty, value);
@@ -91,12 +85,10 @@ namespace VELDATIX.InputControls
 
     public bool IsControlLock
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(IsControlLockProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(IsControlLockProperty, value);
@@ -105,12 +97,10 @@ namespace VELDATIX.InputControls
 
     public bool IsAltLock
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(IsAltLockProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(IsAltLockProperty, value);
@@ -119,12 +109,10 @@ namespace VELDATIX.InputControls
 
     public System.Windows.Media.Brush ButtonBackground
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (System.Windows.Media.Brush)GetValue(ButtonBackgroundProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(ButtonBackgroundProperty, value);
@@ -133,12 +121,10 @@ namespace VELDATIX.InputControls
 
     public System.Windows.Media.Brush ButtonPressedBackground
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (System.Windows.Media.Brush)GetValue(ButtonPressedBackgroundProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(ButtonPressedBackgroundProperty, value);
@@ -147,12 +133,10 @@ namespace VELDATIX.InputControls
 
     public System.Windows.Media.Brush ButtonDisabledBackground
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (System.Windows.Media.Brush)GetValue(ButtonDisabledBackgroundProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(ButtonDisabledBackgroundProperty, value);
@@ -161,12 +145,10 @@ namespace VELDATIX.InputControls
 
     public bool IsStandAlone
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
         return (bool)GetValue(IsStandAloneProperty);
       }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       set
       {
         SetValue(IsStandAloneProperty, value);
@@ -184,16 +166,13 @@ namespace VELDATIX.InputControls
 
     public event RoutedEventHandler KeyPressed
     {
-      [MethodImpl(MethodImplOptions.NoInlining)]
       add { this.AddHandler(KeyPressedEvent, value); }
-      [MethodImpl(MethodImplOptions.NoInlining)]
       remove { this.RemoveHandler(KeyPressedEvent, value); }
     }
 
     /// <summary>
     /// Raised even when no keystroke was sent, in which case the event data is null.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     internal void RaiseKeyPressed(Key key)
     {
       // The key goes in the event source slot, so handlers read it from OriginalSource and Source.
