@@ -1,32 +1,6 @@
 using System;
 using System.ComponentModel;               // INotifyPropertyChanged
-using System.Globalization;                 // NumberStyles
-using System.Runtime.CompilerServices;     // CallerMemberName
-using System.Runtime.Serialization.Formatters.Binary;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
-using System.Windows.Markup;
-using Microsoft.Win32;
-using Microsoft.Windows.Design;
 using System.Xml.Serialization;
-using System.ComponentModel.Design;
-using System.IO.IsolatedStorage;
-using System.Windows.Input;
-using System.Resources;
-using System.Security.Cryptography;
-using System.Security.Principal;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
-using System.Windows.Media.Media3D;
-using System.Windows.Media.TextFormatting;
-using System.Windows.Shell;
-using System.Windows.Threading;
-using Licensing;
-using VELDATIX.InputControls;
-using VELDATIX.InputControls.Common;
-using VELDATIX.InputControls.Properties;
 
 namespace VELDATIX.InputControls {
     /// <summary>

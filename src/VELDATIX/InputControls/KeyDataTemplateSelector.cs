@@ -1,7 +1,5 @@
 namespace VELDATIX.InputControls
 {
-	using System;
-	using System.Linq;
 	using System.Windows;
 	using System.Windows.Controls;
 

@@ -1,6 +1,3 @@
-using System.Windows.Input;
-using System.Windows.Interop;
-using System.Windows;
 using System;
 using System.Runtime.InteropServices;
 using VELDATIX.InputControls.Common;

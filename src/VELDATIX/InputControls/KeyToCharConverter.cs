@@ -1,5 +1,4 @@
 using System.Windows.Data;
-using System;
 using System.Globalization;
 
 namespace VELDATIX.InputControls

@@ -4,11 +4,8 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
-using System.Windows.Markup;
-using System.Windows;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using System.Security.AccessControl;
 using System.Security.Principal;
 

@@ -3,11 +3,8 @@ namespace VELDATIX.InputControls
     #region using
 
     using System;
-    using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.ComponentModel;
-    using System.ComponentModel.Design;
-    using System.Resources;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;

@@ -1,12 +1,9 @@
 using System;
-using System.IO.Compression;
 using System.ComponentModel;
-using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
-using System.Windows.Markup;
 
 namespace VELDATIX.InputControls
 {

@@ -1,19 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Threading;
-using System.Windows.Media.Effects;
-using System.Windows.Media.Animation;
-using System.Windows.Media;
-using System.Windows.Automation.Peers;
-using System.Windows.Automation.Provider;
-using System.Windows.Automation;
-using System.Windows.Shell;
 using VELDATIX.InputControls.Common;
-using Color = System.Windows.Media.Color;
 using System.Windows.Interop;
-using MouseButtonEventArgs = System.Windows.Input.MouseButtonEventArgs;
-using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 
 namespace VELDATIX.InputControls
 {
