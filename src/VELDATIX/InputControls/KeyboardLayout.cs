@@ -76,25 +76,25 @@ namespace VELDATIX.InputControls
        /// </summary>
        public static string GetCurrentLanguageTag()
        {
-           Int64 k = WinApi.GetActiveKeyboardLayout();
-           k = k >> 16;
+           Int64 languageId = WinApi.GetActiveKeyboardLayout();
+           languageId = languageId >> 16;
 
-           Microsoft.Win32.RegistryKey tt = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\NLS\Language Groups");
-           string[] vn = tt.GetValueNames();
-           foreach (string t in vn)
+           Microsoft.Win32.RegistryKey languageGroups = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\NLS\Language Groups");
+           string[] valueNames = languageGroups.GetValueNames();
+           foreach (string valueName in valueNames)
            {
                // Each value name is parsed as hex; a name that is not hex throws.
-               Int64 key = Int64.Parse(t, System.Globalization.NumberStyles.HexNumber);
-               if (key == k)
+               Int64 key = Int64.Parse(valueName, System.Globalization.NumberStyles.HexNumber);
+               if (key == languageId)
                {
-                   object o= tt.GetValue(t);
-                   tt.Close();
-                   return o.ToString().ToUpper();
+                   object value= languageGroups.GetValue(valueName);
+                   languageGroups.Close();
+                   return value.ToString().ToUpper();
                }
            }
 
-           tt.Close();
-           return k.ToString();
+           languageGroups.Close();
+           return languageId.ToString();
        }
 
     public Layout()
@@ -196,11 +196,11 @@ namespace VELDATIX.InputControls
 
                         // The lookup name is the file name without its extension, so
                         // "QWERTY.layout" would replace the built-in QWERTY name.
-                        String k = Path.GetFileNameWithoutExtension(layouts[i]);
-                        if (LayoutLookup.ContainsKey(k))
-                            LayoutLookup.Remove(k);
+                        String name = Path.GetFileNameWithoutExtension(layouts[i]);
+                        if (LayoutLookup.ContainsKey(name))
+                            LayoutLookup.Remove(name);
 
-                        LayoutLookup.Add(k, layout.KeyboardLayoutId
+                        LayoutLookup.Add(name, layout.KeyboardLayoutId
                             );
                     }
                 }
@@ -280,24 +280,24 @@ namespace VELDATIX.InputControls
 
             // Layout subkey names are parsed as hex and compared with the high 16 bits of the id.
             // For example, an id of 0x04090409 gives 0x0409.
-            Microsoft.Win32.RegistryKey tt = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Keyboard Layouts");
-            string[] vn = tt.GetSubKeyNames();
+            Microsoft.Win32.RegistryKey keyboardLayouts = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Keyboard Layouts");
+            string[] subKeyNames = keyboardLayouts.GetSubKeyNames();
 
-            foreach (string t in vn)
+            foreach (string subKeyName in subKeyNames)
             {
-                Int64 key = Int64.Parse(t, System.Globalization.NumberStyles.HexNumber);
+                Int64 key = Int64.Parse(subKeyName, System.Globalization.NumberStyles.HexNumber);
                 Int64 fragment = layoutId >> 16;
                 if (fragment == key)
                 {
 
-                    Microsoft.Win32.RegistryKey flag = tt.OpenSubKey(t);
-                    Object name = (flag.GetValue("Layout Text"));
-                    flag.Close();
+                    Microsoft.Win32.RegistryKey layoutKey = keyboardLayouts.OpenSubKey(subKeyName);
+                    Object name = (layoutKey.GetValue("Layout Text"));
+                    layoutKey.Close();
                     // Returns the first match with a "Layout Text" value, or the id itself if none
                     // has one.
                     if (name != null)
                     {
-                        tt.Close();
+                        keyboardLayouts.Close();
                         return name;
                     }
 
@@ -305,7 +305,7 @@ namespace VELDATIX.InputControls
 
             }
 
-            tt.Close();
+            keyboardLayouts.Close();
             return value;
         }
 
