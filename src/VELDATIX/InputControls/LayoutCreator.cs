@@ -35,7 +35,7 @@ namespace VELDATIX.InputControls
         /// <summary>
         /// Указывает, находится ли курсор над рамкой изменения размера.
         /// </summary>
-        private bool _resizeingCursor;
+        private bool _isResizing;
 
         /// <summary>
         /// Последняя позиция мыши.
@@ -255,7 +255,7 @@ namespace VELDATIX.InputControls
             _isMouseDown = true;
 
             // Кликнули по клавише?
-            _isMoving = GetResizingBorderCursor(e.OriginalSource as DependencyObject);
+            _isMoving = CanMoveKeyFrom(e.OriginalSource as DependencyObject);
 
             _lastMousePosition = e.GetPosition(this);
 
@@ -271,12 +271,12 @@ namespace VELDATIX.InputControls
                     }
                 }
                 
-                var tempKey = GetSelectedOrNot(e.OriginalSource as DependencyObject);
+                var clickedKey = SelectKeyAt(e.OriginalSource as DependencyObject);
                 // Clearing the property first makes the following assignment a real value change
                 // even when the same key is clicked again. Without it, WPF would skip the change
                 // notification for an equal value and bindings would not refresh.
                 CurrentKey = null; // Is bugs with auto data bingind generate.
-                CurrentKey = tempKey;
+                CurrentKey = clickedKey;
             }
         }
 
@@ -339,7 +339,7 @@ namespace VELDATIX.InputControls
                     }
                 }
 
-                if (_resizeingCursor)
+                if (_isResizing)
                 {
                     foreach (var key in KbLayout.Keys)
                     {
@@ -476,7 +476,7 @@ namespace VELDATIX.InputControls
         /// </summary>
         /// <param name="e">Координаты мыши на элементе.</param>
         /// <returns>Экземпляр класса <see cref="Key"/>, выбранный (или не выбранный) из позиции мыши.</returns>
-        private Key GetSelectedOrNot(DependencyObject e)
+        private Key SelectKeyAt(DependencyObject e)
         {
             DependencyObject dependencyObject = e;
             // The walk starts at the parent of the clicked element, so the element itself is never
@@ -521,7 +521,7 @@ namespace VELDATIX.InputControls
         /// </summary>
         /// <param name="e">Координаты мыши на элементе.</param>
         /// <returns>Состояние.</returns>
-        private bool GetResizingBorderCursor(DependencyObject e)
+        private bool CanMoveKeyFrom(DependencyObject e)
         {
             DependencyObject dependencyObject = e;
             while ((dependencyObject = VisualTreeHelper.GetParent(dependencyObject)) != null)
@@ -529,7 +529,7 @@ namespace VELDATIX.InputControls
                 // The field is overwritten for every ancestor visited. It ends up true only when
                 // the walk stops at a ResizingAdorner, because that is the one match that returns
                 // at once. A walk that reaches the root without a match leaves it false.
-                _resizeingCursor = dependencyObject is ResizingAdorner;
+                _isResizing = dependencyObject is ResizingAdorner;
 
                 if (dependencyObject is System.Windows.Controls.MenuItem ||
                     dependencyObject is System.Windows.Controls.TextBox ||
@@ -782,41 +782,41 @@ namespace VELDATIX.InputControls
             // snapping keeps, so generated rows look like hand-snapped ones.
             const double KeyDistance = 45;
 
-            keys.Add(EscKey(Key.ESC, left, top));
+            keys.Add(PlaceKey(Key.ESC, left, top));
 
             // The extra 90 instead of 45 leaves a gap after Esc. F1 to F4 land at 120, 165, 210
             // and 255.
             left += 90;
 
-            keys.Add(EscKey(Key.F1, left, top));
+            keys.Add(PlaceKey(Key.F1, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.F2, left, top));
+            keys.Add(PlaceKey(Key.F2, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.F3, left, top));
+            keys.Add(PlaceKey(Key.F3, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.F4, left, top));
+            keys.Add(PlaceKey(Key.F4, left, top));
 
             // Groups of function keys are separated by 70. F5 to F8 land at 325 to 460, and F9 to
             // F12 at 530 to 665.
             left += 70;
 
-            keys.Add(EscKey(Key.F5, left, top));
+            keys.Add(PlaceKey(Key.F5, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.F6, left, top));
+            keys.Add(PlaceKey(Key.F6, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.F7, left, top));
+            keys.Add(PlaceKey(Key.F7, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.F8, left, top));
+            keys.Add(PlaceKey(Key.F8, left, top));
 
             left += 70;
 
-            keys.Add(EscKey(Key.F9, left, top));
+            keys.Add(PlaceKey(Key.F9, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.F10, left, top));
+            keys.Add(PlaceKey(Key.F10, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.F11, left, top));
+            keys.Add(PlaceKey(Key.F11, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.F12, left, top));
+            keys.Add(PlaceKey(Key.F12, left, top));
 
             left = 10;
             top = 70;
@@ -886,7 +886,7 @@ namespace VELDATIX.InputControls
 
             left += 95;
 
-            keys.Add(EscKey(Key.LANG, left, top));
+            keys.Add(PlaceKey(Key.LANG, left, top));
 
             left = 10;
             top += KeyDistance;
@@ -895,26 +895,26 @@ namespace VELDATIX.InputControls
 
             left += 80;
 
-            keys.Add(EscKey(Key.WINDOWS, left, top));
+            keys.Add(PlaceKey(Key.WINDOWS, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.ALT, left, top));
+            keys.Add(PlaceKey(Key.ALT, left, top));
             left += KeyDistance;
             // The bottom row at Top 250 is Ctrl (75 wide) at 10, then Windows at 90, Alt at 135
             // and Space at 180 with a width of 255. Context comes at 440, then Delete and the
             // arrow keys every 45, up to 665.
             keys.Add(ResizeKey(Key.SPACE, left, top, 255));
             left += 260;
-            keys.Add(EscKey(Key.CONTEXT, left, top));
+            keys.Add(PlaceKey(Key.CONTEXT, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.DELETE, left, top));
+            keys.Add(PlaceKey(Key.DELETE, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.KEYLEFT, left, top));
+            keys.Add(PlaceKey(Key.KEYLEFT, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.KEYRIGHT, left, top));
+            keys.Add(PlaceKey(Key.KEYRIGHT, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.KEYUP, left, top));
+            keys.Add(PlaceKey(Key.KEYUP, left, top));
             left += KeyDistance;
-            keys.Add(EscKey(Key.KEYDOWN, left, top));
+            keys.Add(PlaceKey(Key.KEYDOWN, left, top));
             // The collection is built in full and assigned once at the end, instead of adding keys
             // to the live layout one by one.
             KbLayout.Keys = keys;
@@ -963,7 +963,7 @@ namespace VELDATIX.InputControls
         /// <param name="left">Позиция слева на поверхности.</param>
         /// <param name="top">Позиция сверху на поверхности.</param>
         /// <returns> Экземпляр класса <see cref="Key"/>, устанавливающий место и размеры для данной клавиши.</returns>
-        private Key EscKey(Key key, double left, double top)
+        private Key PlaceKey(Key key, double left, double top)
         {
             key.Left = left;
             key.Top = top;
