@@ -191,8 +191,8 @@ namespace VELDATIX.InputControls
 				}
 				// FrameworkElement.FindResource searches up the logical tree and into application
 				// resources, and throws rather than returning null when the key is missing.
-				if (element.FindResource(templateName) is DataTemplate dataTemplate1)
-					return dataTemplate1;
+				if (element.FindResource(templateName) is DataTemplate resourceTemplate)
+					return resourceTemplate;
 			}
 			// This is reached only when there is no FrameworkElement container.
 			if (Application.Current.Resources.Contains(templateName))

@@ -158,7 +158,7 @@ namespace VELDATIX.InputControls
     private static void OnClickCommand(object sender, ExecutedRoutedEventArgs args)
     {
       // The sender is the NumPad the class binding fired on.
-      NumPad digitalKeyboard = (NumPad)sender;
+      NumPad numPad = (NumPad)sender;
 
       // Cleared on every press so the shifted '*' or '+' does not leave Shift on for the next key.
       KeySender.Instance.Shift = false;
@@ -171,7 +171,7 @@ namespace VELDATIX.InputControls
         key = Key.NUMLOCK;
         // Only the control's own flag is toggled here, while the NUMLOCK key sent below toggles
         // the system state.
-        digitalKeyboard.NumLock = !digitalKeyboard.NumLock;
+        numPad.NumLock = !numPad.NumLock;
       }
 
       if (args.Parameter.ToString() == "/")
@@ -207,7 +207,7 @@ namespace VELDATIX.InputControls
       if (args.Parameter.ToString() == "5")
       {
         key = new Key('5');
-        if (digitalKeyboard.NumLock == false)
+        if (numPad.NumLock == false)
           return;
       }
 
@@ -215,7 +215,7 @@ namespace VELDATIX.InputControls
       // PageUp, 4 Left, 6 Right, 1 End, 2 Down, 3 PageDown, 0 Insert, '.' Delete.
       if (args.Parameter.ToString() == "7")
       {
-        if (digitalKeyboard.NumLock)
+        if (numPad.NumLock)
           key = new Key('7');
         else
           key = Key.HOME;
@@ -223,7 +223,7 @@ namespace VELDATIX.InputControls
 
       if (args.Parameter.ToString() == "8")
       {
-        if (digitalKeyboard.NumLock)
+        if (numPad.NumLock)
           key = new Key('8');
         else
           key = Key.KEYUP;
@@ -231,7 +231,7 @@ namespace VELDATIX.InputControls
 
       if (args.Parameter.ToString() == "9")
       {
-        if (digitalKeyboard.NumLock)
+        if (numPad.NumLock)
           key = new Key('9');
         else
           key = Key.PAGEUP;
@@ -239,7 +239,7 @@ namespace VELDATIX.InputControls
 
       if (args.Parameter.ToString() == "4")
       {
-        if (digitalKeyboard.NumLock)
+        if (numPad.NumLock)
           key = new Key('4');
         else
           key = Key.KEYLEFT;
@@ -247,7 +247,7 @@ namespace VELDATIX.InputControls
 
       if (args.Parameter.ToString() == "6")
       {
-        if (digitalKeyboard.NumLock)
+        if (numPad.NumLock)
           key = new Key('6');
         else
           key = Key.KEYRIGHT;
@@ -255,7 +255,7 @@ namespace VELDATIX.InputControls
 
       if (args.Parameter.ToString() == "1")
       {
-        if (digitalKeyboard.NumLock)
+        if (numPad.NumLock)
           key = new Key('1');
         else
           key = Key.END;
@@ -263,7 +263,7 @@ namespace VELDATIX.InputControls
 
       if (args.Parameter.ToString() == "2")
       {
-        if (digitalKeyboard.NumLock)
+        if (numPad.NumLock)
           key = new Key('2');
         else
           key = Key.KEYDOWN;
@@ -271,7 +271,7 @@ namespace VELDATIX.InputControls
 
       if (args.Parameter.ToString() == "3")
       {
-        if (digitalKeyboard.NumLock)
+        if (numPad.NumLock)
           key = new Key('3');
         else
           key = Key.PAGEDOWN;
@@ -279,7 +279,7 @@ namespace VELDATIX.InputControls
 
       if (args.Parameter.ToString() == "0")
       {
-        if (digitalKeyboard.NumLock)
+        if (numPad.NumLock)
           key = new Key('0');
         else
           key = Key.INSERT;
@@ -287,7 +287,7 @@ namespace VELDATIX.InputControls
 
       if (args.Parameter.ToString() == ".")
       {
-        if (digitalKeyboard.NumLock)
+        if (numPad.NumLock)
           key = new Key('.');
         else
           key = Key.DELETE;
@@ -299,7 +299,7 @@ namespace VELDATIX.InputControls
       }
 
       // Listeners still see presses that sent no key, with a null key.
-      digitalKeyboard.RaiseKeyPressed(key);
+      numPad.RaiseKeyPressed(key);
     }
   }
 }

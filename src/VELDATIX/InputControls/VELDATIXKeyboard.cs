@@ -27,11 +27,11 @@ namespace VELDATIX.InputControls
     /// </summary>
     public static readonly DependencyProperty IsStandAloneProperty = DependencyProperty.Register("IsStandAlone", typeof(bool), typeof(VELDATIXKeyboard), new PropertyMetadata(false, new PropertyChangedCallback(OnIsStandAloneChanged)));
 
-    private static void OnIsStandAloneChanged(DependencyObject e, DependencyPropertyChangedEventArgs args)
+    private static void OnIsStandAloneChanged(DependencyObject d, DependencyPropertyChangedEventArgs args)
     {
       // Before the control sits in a window there is nothing to change, so the new value only
       // takes effect later through OnApplyTemplate.
-      System.Windows.Window window = System.Windows.Window.GetWindow(e as VELDATIXKeyboard);
+      System.Windows.Window window = System.Windows.Window.GetWindow(d as VELDATIXKeyboard);
       if (window == null)
         return;
 
