@@ -150,7 +150,7 @@ namespace VELDATIX.InputControls
         var instance = Marshal.GetHINSTANCE(Assembly.GetExecutingAssembly().GetModules()[0]);
         // The hook watches this thread's mouse messages only: a global WH_MOUSE hook cannot call a
         // managed callback.
-        hookHandle = ((IntPtr)WinApi.SetWindowsHookEx(HookType.WH_MOUSE, m_ProcCallBack, instance, WinApi.GetCurrentThreadId())).ToInt32();
+        hookHandle = WinApi.SetWindowsHookEx(HookType.WH_MOUSE, m_ProcCallBack, instance, WinApi.GetCurrentThreadId()).ToInt32();
       }
     }
 

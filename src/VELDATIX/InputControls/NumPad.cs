@@ -182,7 +182,7 @@ namespace VELDATIX.InputControls
         // '*' and '+' are sent as their shifted characters, so the keystroke becomes Shift plus
         // the key that gives them on the current layout.
         key = new Key();
-        key.ShiftKeyCode = (int)'*';
+        key.ShiftKeyCode = '*';
         KeySender.Instance.Shift = true;
       }
 
@@ -192,7 +192,7 @@ namespace VELDATIX.InputControls
       if (args.Parameter.ToString() == "+")
       {
         key = new Key();
-        key.ShiftKeyCode = (int)'+';
+        key.ShiftKeyCode = '+';
         KeySender.Instance.Shift = true;
       }
 

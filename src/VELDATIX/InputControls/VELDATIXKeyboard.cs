@@ -31,7 +31,7 @@ namespace VELDATIX.InputControls
     {
       // Before the control sits in a window there is nothing to change, so the new value only
       // takes effect later through OnApplyTemplate.
-      System.Windows.Window window = System.Windows.Window.GetWindow(d as VELDATIXKeyboard);
+      System.Windows.Window window = System.Windows.Window.GetWindow(d);
       if (window == null)
         return;
 
