@@ -177,7 +177,6 @@ namespace VELDATIX.InputControls
                 LayoutLookup.Add("QWERTY", layout.KeyboardLayoutId);
 
                 // Extra layouts come from every file in the folder, with no filter on extension.
-                layouts = Directory.GetFiles(layoutPath);
 
                 for (int i = 0; i < layouts.Length; i++)
                 {
