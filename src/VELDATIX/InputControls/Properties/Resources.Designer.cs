@@ -25,8 +25,7 @@ namespace VELDATIX.InputControls.Properties
 		{
 			get
 			{
-				bool flag = Resources.resourceMan == null;
-				if (flag)
+				if (Resources.resourceMan == null)
 				{
 					ResourceManager resourceManager = new ResourceManager("VELDATIX.InputControls.Properties.Resources", typeof(Resources).Assembly);
 					Resources.resourceMan = resourceManager;
